@@ -1,0 +1,68 @@
+using EntityStates;
+using UnityEngine;
+using RoR2;
+using RoR2.Projectile;
+using R2API;
+using R2API.Networking.Interfaces;
+using R2API.Networking;
+
+namespace ThePack
+{
+    /// <summary>
+    /// Skill state that summons an allied Captain copy under the "PuppetCaption" clone.
+    /// </summary>
+    public class Captain : BaseState
+    {
+        public float baseDuration = 0.5f;
+        private float duration;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            duration = baseDuration;
+            Ray aimray = base.GetAimRay();
+            base.StartAimMode(aimray);
+            // The summon is only created on the server.
+            if (UnityEngine.Networking.NetworkServer.active)
+            {
+                // Spawns 5 up and 5 along world +Z: a summoner at (0,0,0) gives (0,5,5).
+                CharacterMaster characterMaster = new MasterSummon
+                {
+                    masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("CaptainMonsterMaster"), "PuppetCaption"),
+                    position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
+                    summonerBodyObject = base.characterBody.gameObject,
+                    ignoreTeamMemberLimit = false
+                }.Perform();
+                characterMaster.GetBody().RecalculateStats();
+                // The "<#b800ff>" prefix colours the shown name.
+                characterMaster.GetBody().baseNameToken = "<#b800ff>Puppet Captain";
+                // Items are copied as they stand when the skill is used.
+                characterMaster.inventory.CopyItemsFrom(base.characterBody.inventory);
+                // 25 HealthDecay stacks limit the copy's life.
+                characterMaster.inventory.GiveItem(RoR2Content.Items.HealthDecay.itemIndex, 25);
+            }
+        }
+
+        public override void OnExit()
+        {
+            base.OnExit();
+        }
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (base.fixedAge >= duration) // this is how you make states end
+            {
+                if (base.isAuthority)
+                {
+                    outer.SetNextStateToMain();
+                }
+            }
+        }
+
+        public override InterruptPriority GetMinimumInterruptPriority() // override this if you want your state to be interrupted
+        {
+            return InterruptPriority.Skill;
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using EntityStates;
+using R2API;
+using R2API.Networking;
+using R2API.Networking.Interfaces;
+using RoR2;
+using RoR2.Projectile;
+using UnityEngine;
+
+namespace ThePack
+{
+    /// <summary>
+    /// Skill state that summons an allied Commando copy with the summoner's items and decaying
+    /// health.
+    /// </summary>
+    public class Commando : BaseState
+    {
+        public float baseDuration = 0.5f;
+        private float duration;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            duration = baseDuration;
+            Ray aimray = base.GetAimRay();
+            base.StartAimMode(aimray);
+            // The summon is only made when this instance is both the server and the authority.
+            if (UnityEngine.Networking.NetworkServer.active)
+            {
+                if (base.isAuthority)
+                {
+                    // Spawns 5 up and 5 along world +Z, whichever way the summoner faces: a
+                    // summoner at (0,0,0) gives (0,5,5).
+                    CharacterMaster characterMaster = new MasterSummon
+                    {
+                        masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("CommandoMonsterMaster"), "CommandoPuppet"),
+                        position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
+                        summonerBodyObject = base.characterBody.gameObject,
+                        ignoreTeamMemberLimit = false
+                    }.Perform();
+                    characterMaster.GetBody().RecalculateStats();
+                    // The name carries a "<#b800ff>" rich-text colour tag.
+                    characterMaster.GetBody().baseNameToken = "<#b800ff>Puppet Commando";
+                    // Items are copied as they stand when the skill is used.
+                    characterMaster.inventory.CopyItemsFrom(base.characterBody.inventory);
+                    // 25 HealthDecay stacks limit how long the copy lives.
+                    characterMaster.inventory.GiveItem(RoR2Content.Items.HealthDecay.itemIndex, 25);
+                }
+            }
+        }
+
+        public override void OnExit()
+        {
+            base.OnExit();
+        }
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (base.fixedAge >= duration) // this is how you make states end
+            {
+                if (base.isAuthority)
+                {
+                    outer.SetNextStateToMain();
+                }
+            }
+        }
+
+        public override InterruptPriority GetMinimumInterruptPriority() // override this if you want your state to be interrupted
+        {
+            return InterruptPriority.Skill;
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using EntityStates;
+using R2API;
+using R2API.Networking;
+using R2API.Networking.Interfaces;
+using RoR2;
+using RoR2.Projectile;
+using UnityEngine;
+
+namespace ThePack
+{
+    /// <summary>
+    /// Skill state that summons an allied REX copy, using the "TreebotMonsterMaster" prefab.
+    /// </summary>
+    public class Rex : BaseState
+    {
+        public float baseDuration = 0.5f;
+        private float duration;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            duration = baseDuration;
+            Ray aimray = base.GetAimRay();
+            base.StartAimMode(aimray);
+            // The summon is only created on the server.
+            if (UnityEngine.Networking.NetworkServer.active)
+            {
+                // Spawn point is 5 up and 5 along world +Z: a summoner at (0,0,0) gives (0,5,5).
+                CharacterMaster characterMaster = new MasterSummon
+                {
+                    masterPrefab = MasterCatalog.FindMasterPrefab("TreebotMonsterMaster"),
+                    position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
+                    summonerBodyObject = base.characterBody.gameObject,
+                    ignoreTeamMemberLimit = false
+                }.Perform();
+                characterMaster.GetBody().RecalculateStats();
+                // Items are copied as they stand at the moment of casting.
+                characterMaster.inventory.CopyItemsFrom(base.characterBody.inventory);
+                // 25 HealthDecay stacks make the copy lose health until it dies.
+                characterMaster.inventory.GiveItem(RoR2Content.Items.HealthDecay.itemIndex, 25);
+            }
+        }
+
+        public override void OnExit()
+        {
+            base.OnExit();
+        }
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (base.fixedAge >= duration) // this is how you make states end
+            {
+                if (base.isAuthority)
+                {
+                    outer.SetNextStateToMain();
+                }
+            }
+        }
+
+        public override InterruptPriority GetMinimumInterruptPriority() // override this if you want your state to be interrupted
+        {
+            return InterruptPriority.Skill;
+        }
+    }
+}

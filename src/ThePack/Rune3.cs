@@ -13,8 +13,7 @@ using EntityStates.Commando;
 using EntityStates.Commando.CommandoWeapon;
 using EntityStates.Captain.Weapon;
 using R2API;
-using static ThePack.NecroStuff;
-using static ThePack.MiscAssetFolder.AssetFolder;
+using NecroStuff;
 
 namespace ThePack
 {

@@ -1,0 +1,23 @@
+// Stand-in namespaces that the project's files name in a using directive but take no type from.
+namespace BepInEx.Bootstrap { internal static class NamespaceAnchor { } }
+namespace BepInEx.Configuration { internal static class NamespaceAnchor { } }
+namespace MonoMod.Utils { internal static class NamespaceAnchor { } }
+namespace On { internal static class NamespaceAnchor { } }
+namespace R2API.Networking { internal static class NamespaceAnchor { } }
+namespace R2API.Networking.Interfaces { internal static class NamespaceAnchor { } }
+namespace RoR2.Audio { internal static class NamespaceAnchor { } }
+namespace RoR2.Orbs { internal static class NamespaceAnchor { } }
+namespace RoR2.Projectile { internal static class NamespaceAnchor { } }
+namespace RoR2.UI { internal static class NamespaceAnchor { } }
+namespace UnityEngine.AddressableAssets { internal static class NamespaceAnchor { } }
+namespace UnityEngine.Assertions { internal static class NamespaceAnchor { } }
+namespace EntityStates.Commando.CommandoWeapon { internal static class NamespaceAnchor { } }
+namespace EntityStates.Engi.EngiBubbleShield { internal static class NamespaceAnchor { } }
+namespace EntityStates.EngiTurret.EngiTurretWeapon { internal static class NamespaceAnchor { } }
+namespace EntityStates.GrandParentBoss { internal static class NamespaceAnchor { } }
+namespace EntityStates.Headstompers { internal static class NamespaceAnchor { } }
+namespace EntityStates.LemurianMonster { internal static class NamespaceAnchor { } }
+namespace EntityStates.Loader { internal static class NamespaceAnchor { } }
+namespace EntityStates.ParentMonster { internal static class NamespaceAnchor { } }
+namespace EntityStates.Treebot.Weapon { internal static class NamespaceAnchor { } }
+namespace EntityStates.VagrantMonster { internal static class NamespaceAnchor { } }

@@ -1,0 +1,39 @@
+using System;
+using GameStandIn;
+using RoR2;
+using ThePack;
+using UnityEngine;
+using Xunit;
+
+// The stand-in's scene and the plug-in's lists are shared, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ThePack.Tests
+{
+    /// <summary>Does the loader's part once, then plays survivors on the stand-in's game part.</summary>
+    internal static class Play
+    {
+        private static readonly Lazy<bool> loaded = new Lazy<bool>(() =>
+        {
+            new GameObject("ThePack").AddComponent<PackLoader>();
+            Game.LoadContent();
+            return true;
+        });
+
+        public static void Load() => _ = loaded.Value;
+
+        /// <summary>The survivor at the origin facing +z in an empty scene, after its first step.</summary>
+        public static CharacterMaster Spawn(string bodyName)
+        {
+            Load();
+            Game.Clear();
+            CharacterMaster master = Game.SpawnSurvivor(bodyName, Vector3.zero, Quaternion.identity);
+            Game.Step();
+            return master;
+        }
+
+        public static CharacterBody Enemy(float distance) => Game.SpawnEnemy(new Vector3(0f, 0f, distance));
+
+        public static bool Hurt(CharacterBody body) => body.healthComponent.health < body.maxHealth;
+    }
+}

@@ -38,21 +38,21 @@ namespace GameStandIn
         public static Object Load(string path, Type type)
         {
             string key = path.ToLowerInvariant() + "|" + type.Name;
-            if (!loaded.TryGetValue(key, out Object asset)) loaded[key] = asset = Make(path.ToLowerInvariant(), type);
+            if (!loaded.TryGetValue(key, out Object asset)) loaded[key] = asset = Make(path, type);
             return asset;
         }
 
         /// <summary>A blank prefab: not live, so it takes no part in the scene.</summary>
         public static GameObject Prefab(string name) => new GameObject(name, false);
 
-        private static Object Make(string path, Type type)
+        private static Object Make(string originalPath, Type type)
         {
-            string leaf = path.Substring(path.LastIndexOf('/') + 1);
-            string folder = path.Substring(0, path.Length - leaf.Length);
+            string path = originalPath.ToLowerInvariant(), name = originalPath.Substring(originalPath.LastIndexOf('/') + 1);
+            string leaf = name.ToLowerInvariant(), folder = path.Substring(0, path.Length - leaf.Length);
             if (path.StartsWith("textures/") && (type == typeof(Sprite) || type == typeof(Texture)))
             {
                 var icon = (Object)Activator.CreateInstance(type);
-                icon.name = leaf;
+                icon.name = name;
                 return icon;
             }
             if (type != typeof(GameObject)) return null;
@@ -70,7 +70,7 @@ namespace GameStandIn
                     return tether;
             }
             return path.StartsWith("prefabs/effects/") || path.StartsWith("prefabs/characterdisplays/") || path.StartsWith("prefabs/networkedobjects/")
-                ? Prefab(leaf)
+                ? Prefab(name)
                 : null;
         }
 

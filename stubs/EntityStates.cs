@@ -109,9 +109,9 @@ namespace RoR2
         {
             nextState = null;
             newState.outer = this;
+            if (state != null) Debug.Log($"{name} {customName}: {newState.GetType().FullName}");
             state?.OnExit();
             state = newState;
-            Debug.Log($"{name} {customName}: {newState.GetType().FullName}");
             newState.OnEnter();
         }
 

@@ -35,6 +35,7 @@ namespace GameStandIn
             GameObject prefab = Resources.Load<GameObject>("Prefabs/CharacterBodies/LemurianBody");
             CharacterBody enemy = Object.Instantiate(prefab, position, Quaternion.LookRotation(-position)).GetComponent<CharacterBody>();
             enemy.teamComponent.teamIndex = TeamIndex.Monster;
+            Debug.Log($"Enemy {enemy.name} at {position}");
             return enemy;
         }
 

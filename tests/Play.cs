@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GameStandIn;
 using RoR2;
 using ThePack;
@@ -34,6 +35,15 @@ namespace ThePack.Tests
 
         public static CharacterBody Enemy(float distance) => Game.SpawnEnemy(new Vector3(0f, 0f, distance));
 
-        public static bool Hurt(CharacterBody body) => body.healthComponent.health < body.maxHealth;
+        public static float Lost(CharacterBody body) => body.maxHealth - body.healthComponent.health;
+
+        public static EntityStateMachine Weapon(CharacterBody body) =>
+            body.GetComponents<EntityStateMachine>().Single(m => m.customName == "Weapon");
+
+        /// <summary>Steps the scene for that many seconds.</summary>
+        public static void Wait(float seconds)
+        {
+            for (float time = 0f; time < seconds; time += Time.fixedDeltaTime) Game.Step();
+        }
     }
 }

@@ -33,7 +33,14 @@ namespace ThePack.Tests
             return master;
         }
 
-        public static CharacterBody Enemy(float distance) => Game.SpawnEnemy(new Vector3(0f, 0f, distance));
+        /// <summary>An enemy straight ahead, with health enough to take every hit of a test.</summary>
+        public static CharacterBody Enemy(float distance)
+        {
+            CharacterBody enemy = Game.SpawnEnemy(new Vector3(0f, 0f, distance));
+            enemy.baseMaxHealth = 100000f;
+            enemy.RecalculateStats();
+            return enemy;
+        }
 
         public static float Lost(CharacterBody body) => body.maxHealth - body.healthComponent.health;
 

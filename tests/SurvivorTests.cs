@@ -99,5 +99,97 @@ namespace ThePack.Tests
             Play.Wait(10f);
             Assert.False(body.HasBuff(Buffs.TeamWarCry) || body.HasBuff(Buffs.AffixBlue) || body.HasBuff(Buffs.PowerBuff));
         }
+    
+        [Fact]
+        public void TheThundersBlastLiftsItAndItsShotsReachTwenty()
+        {
+            CharacterMaster thunder = Play.Spawn("The Thunder");
+            CharacterBody body = thunder.GetBody(), near = Play.Enemy(8f), far = Play.Enemy(25f);
+
+            Game.PlaySkill(thunder, 0);
+            Assert.Equal((body.damage, 0f, 2f), (Play.Lost(near), Play.Lost(far), body.GetComponent<CharacterMotor>().velocity.y));
+            Game.PlaySkill(thunder, 1);
+            Assert.Equal(9 * body.damage, Play.Lost(near));
+            Game.PlaySkill(thunder, 3);
+            Assert.Equal((24 * body.damage, 0f), (Play.Lost(near), Play.Lost(far)));
+        }
+
+        [Fact]
+        public void TheManiacsRayReachesFarAndItsNukeBlastsWhereItHits()
+        {
+            CharacterMaster maniac = Play.Spawn("The Maniac");
+            CharacterBody body = maniac.GetBody(), near = Play.Enemy(8f), far = Play.Enemy(35f);
+
+            Game.PlaySkill(maniac, 0);
+            Assert.Equal((2 * body.damage, 2 * body.damage), (Play.Lost(near), Play.Lost(far)));
+            Game.PlaySkill(maniac, 1);
+            Game.PlaySkill(maniac, 3);
+            Assert.Equal((13 * body.damage, 2 * body.damage), (Play.Lost(near), Play.Lost(far)));
+        }
+
+        [Fact]
+        public void TheBladeDancersSlashesBlastOnEnterAndExitAndItsSpinOnEveryStep()
+        {
+            CharacterMaster dancer = Play.Spawn("The BladeDancer");
+            CharacterBody body = dancer.GetBody(), near = Play.Enemy(8f), far = Play.Enemy(30f);
+
+            Game.PlaySkill(dancer, 0);
+            Assert.Equal((8 * body.damage, 4 * body.damage), (Play.Lost(near), Play.Lost(far)));
+            Game.PlaySkill(dancer, 1);
+            Assert.Equal((13 * body.damage, 9 * body.damage), (Play.Lost(near), Play.Lost(far)));
+            Game.PlaySkill(dancer, 3);
+            Assert.Equal(9 * body.damage, Play.Lost(far));
+            Assert.InRange(Play.Lost(near) - 13 * body.damage, 12 * body.damage, 13 * body.damage);
+        }
+
+        [Fact]
+        public void TheCannoneersShotsBlastAtEachHitAndItsModelIsLarger()
+        {
+            CharacterMaster cannoneer = Play.Spawn("The Cannoneer");
+            CharacterBody body = cannoneer.GetBody(), near = Play.Enemy(8f), far = Play.Enemy(60f);
+
+            Assert.Equal(1.5f, body.GetComponent<ModelLocator>().modelBaseTransform.localScale.x);
+            Game.PlaySkill(cannoneer, 0);
+            Assert.Equal((3 * body.damage, 3 * body.damage), (Play.Lost(near), Play.Lost(far)));
+            Game.PlaySkill(cannoneer, 1);
+            Assert.Equal((7 * body.damage, 7 * body.damage), (Play.Lost(near), Play.Lost(far)));
+        }
+
+        [Fact]
+        public void ThePacifistOverloadsHugsWithinOneHundredFiftyAndDischarges()
+        {
+            CharacterMaster pacifist = Play.Spawn("The Pacifist");
+            CharacterBody body = pacifist.GetBody(), near = Play.Enemy(8f), far = Play.Enemy(160f);
+
+            Game.PlaySkill(pacifist, 0);
+            Assert.True(body.HasBuff(Buffs.AffixRed) && body.HasBuff(Buffs.AffixBlue));
+            Game.PlaySkill(pacifist, 1);
+            Assert.Equal((2 * body.damage, 0f), (Play.Lost(near), Play.Lost(far)));
+            Game.PlaySkill(pacifist, 2);
+            Assert.True(body.HasBuff(Buffs.LoaderPylonPowered) && body.HasBuff(Buffs.ArmorBoost));
+            Play.Wait(8f);
+            Game.PlaySkill(pacifist, 3);
+            Assert.True(body.HasBuff(Buffs.AffixRed) && !body.HasBuff(Buffs.ArmorBoost));
+        }
+
+        [Theory]
+        [InlineData("ThePack.main2", 2, 2f, "The The", 0)]
+        [InlineData("thunderclap.Primary", 2, 2f, "The The", 0)]
+        [InlineData("ThePack.kaboom", 6, 0f, "The The", 0)]
+        [InlineData("ThePack.bombaway", 3, 0f, "The The", 0)]
+        [InlineData("thunderclap.claps", 600, 0f, "The The", 0)]
+        [InlineData("ThePack.testing", 0, 0f, "The Necro", 0)]
+        [InlineData("NecroStuff.Primary", 0, 0f, "The The", 2)]
+        public void AStateNoSurvivorBindsRunsWhenEnteredOnTheWeaponMachine(string state, int damageTimes, float upwardSpeed, string bodyAfter, int allies)
+        {
+            CharacterMaster player = Play.Spawn("The The");
+            CharacterBody body = player.GetBody(), enemy = Play.Enemy(2f);
+
+            Game.EnterState(player, typeof(PackLoader).Assembly.GetType(state));
+
+            Assert.Equal(damageTimes * body.damage, Play.Lost(enemy));
+            Assert.Equal((upwardSpeed, bodyAfter), (body.GetComponent<CharacterMotor>().velocity.y, player.GetBody().name));
+            Assert.Equal(allies, Scene.Find<CharacterMaster>().Length - 1);
+        }
     }
 }

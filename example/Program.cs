@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Linq;
 using GameStandIn;
 using RoR2;
+using RoR2.CharacterAI;
 using ThePack;
 using UnityEngine;
 
@@ -76,7 +77,9 @@ void Report(string pressed, CharacterBody ranOn)
     foreach (CharacterMaster ally in Scene.Find<CharacterMaster>().Where(known.Add))
     {
         CharacterBody body = ally.GetBody();
-        Console.WriteLine($"   ally {body.name} \"{body.baseNameToken}\" ({ally.teamIndex}) health {body.healthComponent.health:0.##}, {ally.inventory}");
+        GameObject leader = ally.GetComponent<BaseAI>()?.leader.gameObject;
+        Console.WriteLine($"   ally {body.name} \"{body.baseNameToken}\" ({ally.teamIndex}) health {body.healthComponent.health:0.##}, {ally.inventory}" +
+            (leader ? $", follows {leader.name}" : ""));
     }
     Console.WriteLine($"   upward speed of {player.GetBody().name}: {player.GetBody().GetComponent<CharacterMotor>().velocity.y:0.##}");
 }

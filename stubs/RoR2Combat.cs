@@ -247,6 +247,7 @@ namespace RoR2
             tickTimer -= Time.fixedDeltaTime;
             if (tickTimer > 0f) return;
             tickTimer += tickInterval;
+            Debug.Log($"{name} of {ownerRoot.name} ticks on {targetRoot.name}");
             global::IL.RoR2.TarTetherController.Tick(this);
         }
 

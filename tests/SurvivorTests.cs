@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using RoR2;
 using UnityEngine;
 using Xunit;
@@ -153,6 +154,8 @@ namespace ThePack.Tests
             Assert.Equal((3 * body.damage, 3 * body.damage), (Play.Lost(near), Play.Lost(far)));
             Game.PlaySkill(cannoneer, 1);
             Assert.Equal((7 * body.damage, 7 * body.damage), (Play.Lost(near), Play.Lost(far)));
+            Game.PlaySkill(cannoneer, 3);
+            Assert.Equal(new[] { near.gameObject, far.gameObject }, Scene.Find<TarTetherController>().Select(t => t.targetRoot));
         }
 
         [Fact]

@@ -194,17 +194,17 @@ namespace GameStandIn
                 }
                 ruleSet.groups[shown[i]] = new DisplayRuleGroup
                 {
-                    rules = new[] { Rule(follower, bones[i % bones.Length], i), Rule(follower, bones[(i + 1) % bones.Length], i) },
+                    rules = new[] { Rule(follower, bones[i % bones.Length], i, -1f), Rule(follower, bones[(i + 1) % bones.Length], i, 1f) },
                 };
             }
             return ruleSet;
         }
 
-        private static ItemDisplayRule Rule(GameObject follower, string bone, int index) => new ItemDisplayRule
+        private static ItemDisplayRule Rule(GameObject follower, string bone, int index, float side) => new ItemDisplayRule
         {
             followerPrefab = follower,
             childName = bone,
-            localPos = new Vector3(0f, 0.1f * (index + 1), 0f),
+            localPos = new Vector3(0.1f * side, 0.1f * (index + 1), 0f),
             localAngles = new Vector3(0f, 15f * index, 0f),
             localScale = Vector3.one * 0.5f,
         };

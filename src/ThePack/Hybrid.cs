@@ -324,7 +324,7 @@ namespace ThePack
                         }
                         if (childLocator.FindChild(rules.rules[1].childName))
                         {
-                            Apply(model, rules.rules[1].followerPrefab, modelTransform, rules.rules[1].localPos, Quaternion.Euler(rules.rules[1].localAngles), rules.rules[1].localScale);
+                            Apply(model, rules.rules[1].followerPrefab, childLocator.FindChild(rules.rules[1].childName), rules.rules[1].localPos, Quaternion.Euler(rules.rules[1].localAngles), rules.rules[1].localScale);
                         }
                     }
                 }

@@ -322,11 +322,9 @@ namespace ThePack
                         {
                             Apply(model, equipDisplayRuleGroup.rules[0].followerPrefab, transform, equipDisplayRuleGroup.rules[0].localPos, Quaternion.Euler(equipDisplayRuleGroup.rules[0].localAngles), equipDisplayRuleGroup.rules[0].localScale);
                         }
-                        // The second rule is attached to the transform found for the first rule,
-                        // not to the child this check looks up.
                         if (childLocator.FindChild(equipDisplayRuleGroup.rules[1].childName))
                         {
-                            Apply(model, equipDisplayRuleGroup.rules[1].followerPrefab, transform, equipDisplayRuleGroup.rules[1].localPos, Quaternion.Euler(equipDisplayRuleGroup.rules[1].localAngles), equipDisplayRuleGroup.rules[1].localScale);
+                            Apply(model, equipDisplayRuleGroup.rules[1].followerPrefab, childLocator.FindChild(equipDisplayRuleGroup.rules[1].childName), equipDisplayRuleGroup.rules[1].localPos, Quaternion.Euler(equipDisplayRuleGroup.rules[1].localAngles), equipDisplayRuleGroup.rules[1].localScale);
                         }
                     }
                 }
@@ -349,7 +347,7 @@ namespace ThePack
                     }
                     if (childLocator.FindChild(equipDisplayRuleGroup.rules[1].childName))
                     {
-                        Apply(model, equipDisplayRuleGroup.rules[1].followerPrefab, transform, equipDisplayRuleGroup.rules[1].localPos, Quaternion.Euler(equipDisplayRuleGroup.rules[1].localAngles), equipDisplayRuleGroup.rules[1].localScale);
+                        Apply(model, equipDisplayRuleGroup.rules[1].followerPrefab, childLocator.FindChild(equipDisplayRuleGroup.rules[1].childName), equipDisplayRuleGroup.rules[1].localPos, Quaternion.Euler(equipDisplayRuleGroup.rules[1].localAngles), equipDisplayRuleGroup.rules[1].localScale);
                     }
                 }
             }

@@ -135,6 +135,7 @@ namespace GameStandIn
             return root;
         }
 
+        // Two variants a family: the Necro's primary takes its icon from a second variant.
         private static GenericSkill Skill(GameObject root, string name)
         {
             GenericSkill skill = root.AddComponent<GenericSkill>();

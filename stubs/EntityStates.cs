@@ -67,7 +67,7 @@ namespace EntityStates
 
     public class BaseState : EntityState
     {
-        protected float damageStat, attackSpeedStat, critStat, moveSpeedStat;
+        protected float damageStat, attackSpeedStat, critStat;
 
         public override void OnEnter()
         {
@@ -75,7 +75,6 @@ namespace EntityStates
             damageStat = characterBody.damage;
             attackSpeedStat = characterBody.attackSpeed;
             critStat = characterBody.crit;
-            moveSpeedStat = characterBody.moveSpeed;
         }
 
         protected bool RollCrit() => Util.CheckRoll(critStat, characterBody.master);

@@ -62,14 +62,10 @@ namespace RoR2
         private List<TimedBuff> timedBuffs = new List<TimedBuff>();
 
         public CharacterMaster master { get; internal set; }
-        public float level => 1f;
         public float maxHealth { get; private set; }
-        public float regen { get; private set; }
         public float damage { get; private set; }
-        public float armor { get; private set; }
         public float crit { get; private set; }
         public float attackSpeed { get; private set; }
-        public float moveSpeed { get; private set; }
         public float spreadBloomAngle => 0f;
 
         public Inventory inventory => master ? master.inventory : null;
@@ -86,17 +82,18 @@ namespace RoR2
 
         private void OnDestroy() => instances.Remove(this);
 
-        /// <summary>Stats from the base and level values; a rise in max health heals by as much.</summary>
+        /// <summary>
+        /// Stats from the base and level values at level 1, where no level has been gained; a rise
+        /// in max health heals by as much.
+        /// </summary>
         public void RecalculateStats()
         {
-            float levelsGained = level - 1f, oldMaxHealth = maxHealth;
+            const float levelsGained = 0f;
+            float oldMaxHealth = maxHealth;
             maxHealth = baseMaxHealth + levelMaxHealth * levelsGained;
-            regen = baseRegen + levelRegen * levelsGained;
             damage = baseDamage + levelDamage * levelsGained;
-            armor = baseArmor;
             crit = baseCrit + levelCrit * levelsGained;
             attackSpeed = baseAttackSpeed;
-            moveSpeed = baseMoveSpeed + levelMoveSpeed * levelsGained;
             HealthComponent health = healthComponent;
             if (health) health.health = Mathf.Clamp(health.health + Math.Max(0f, maxHealth - oldMaxHealth), 0f, maxHealth);
         }

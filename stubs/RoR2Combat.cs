@@ -20,9 +20,7 @@ namespace RoR2
     public class DamageInfo
     {
         public float damage;
-        public GameObject attacker, inflictor;
-        public Vector3 position;
-        public bool crit;
+        public GameObject attacker;
         public DamageType damageType;
     }
 
@@ -65,7 +63,7 @@ namespace RoR2
             CharacterBody[] hits = Targets.Enemies(teamIndex).Where(b => Vector3.Distance(b.corePosition, position) <= radius).ToArray();
             Debug.Log($"Blast by {Targets.Name(attacker)} at {position} radius {radius} damage {baseDamage:0.##} ({damageType}): {hits.Length} hit");
             foreach (CharacterBody hit in hits)
-                hit.healthComponent.TakeDamage(new DamageInfo { damage = baseDamage, attacker = attacker, position = position, crit = crit, damageType = damageType });
+                hit.healthComponent.TakeDamage(new DamageInfo { damage = baseDamage, attacker = attacker, damageType = damageType });
             return new Result { hitCount = hits.Length };
         }
     }
@@ -76,10 +74,8 @@ namespace RoR2
 
         public struct BulletHit
         {
-            public Vector3 point, direction;
-            public float distance;
+            public Vector3 point;
             public HurtBox hitHurtBox;
-            public GameObject entityObject;
         }
 
         public delegate bool HitCallback(ref BulletHit hitInfo);
@@ -114,11 +110,7 @@ namespace RoR2
                     Vector3 toBody = body.corePosition - origin;
                     float along = Vector3.Dot(toBody, direction);
                     if (along < 0f || along > maxDistance || (toBody - direction * along).magnitude > radius + 1f) continue;
-                    var hit = new BulletHit
-                    {
-                        point = origin + direction * along, direction = direction, distance = along,
-                        hitHurtBox = body.GetComponent<HurtBox>(), entityObject = body.gameObject,
-                    };
+                    var hit = new BulletHit { point = origin + direction * along, hitHurtBox = body.GetComponent<HurtBox>() };
                     hitCallback(ref hit);
                 }
             }
@@ -136,7 +128,7 @@ namespace RoR2
         public bool DefaultHitCallback(ref BulletHit hitInfo)
         {
             HealthComponent health = hitInfo.hitHurtBox ? hitInfo.hitHurtBox.healthComponent : null;
-            if (health) health.TakeDamage(new DamageInfo { damage = damage, attacker = owner, inflictor = weapon, position = hitInfo.point, crit = isCrit, damageType = damageType });
+            if (health) health.TakeDamage(new DamageInfo { damage = damage, attacker = owner, damageType = damageType });
             return false;
         }
     }
@@ -257,7 +249,6 @@ namespace RoR2
             DamageInfo damageInfo = new DamageInfo();
             damageInfo.damage = ownerRoot.GetComponent<CharacterBody>().damage * damageCoefficientPerTick;
             damageInfo.attacker = gameObject;
-            damageInfo.position = targetRoot.transform.position;
             targetHealthComponent.TakeDamage(damageInfo);
         }
     }

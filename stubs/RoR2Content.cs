@@ -16,8 +16,6 @@ namespace RoR2
 
     public enum EquipmentIndex { None = -1 }
 
-    public enum BuffIndex { None = -1 }
-
     public class ItemDef : ScriptableObject
     {
         public ItemIndex itemIndex;
@@ -30,9 +28,7 @@ namespace RoR2
 
     public class BuffDef : ScriptableObject
     {
-        public BuffIndex buffIndex;
-
-        internal static BuffDef Make(string name, int index) => new BuffDef { name = name, buffIndex = (BuffIndex)index };
+        internal static BuffDef Make(string name) => new BuffDef { name = name };
     }
 
     public static class RoR2Content
@@ -72,9 +68,9 @@ namespace RoR2
 
         public static class Buffs
         {
-            public static BuffDef LoaderPylonPowered = BuffDef.Make("LoaderPylonPowered", 0), ArmorBoost = BuffDef.Make("ArmorBoost", 1),
-                AffixRed = BuffDef.Make("AffixRed", 2), AffixBlue = BuffDef.Make("AffixBlue", 3), AffixWhite = BuffDef.Make("AffixWhite", 4),
-                AffixPoison = BuffDef.Make("AffixPoison", 5), TeamWarCry = BuffDef.Make("TeamWarCry", 6), PowerBuff = BuffDef.Make("PowerBuff", 7);
+            public static BuffDef LoaderPylonPowered = BuffDef.Make("LoaderPylonPowered"), ArmorBoost = BuffDef.Make("ArmorBoost"),
+                AffixRed = BuffDef.Make("AffixRed"), AffixBlue = BuffDef.Make("AffixBlue"), AffixWhite = BuffDef.Make("AffixWhite"),
+                AffixPoison = BuffDef.Make("AffixPoison"), TeamWarCry = BuffDef.Make("TeamWarCry"), PowerBuff = BuffDef.Make("PowerBuff");
         }
     }
 
@@ -162,8 +158,7 @@ namespace RoR2.Skills
         }
 
         public Variant[] variants;
-        public uint defaultVariantIndex;
-        public SkillDef defaultSkillDef => variants[defaultVariantIndex].skillDef;
+        public SkillDef defaultSkillDef => variants[0].skillDef;
     }
 }
 
@@ -186,8 +181,7 @@ namespace RoR2.ContentManagement
 
     public class FinalizeAsyncArgs
     {
-        public float progress { get; private set; }
-        public void ReportProgress(float value) => progress = value;
+        public void ReportProgress(float progress) { }
     }
 
     public class NamedAssetCollection<T> : IEnumerable<T>

@@ -34,7 +34,6 @@ namespace GameStandIn
                 if (behaviour && behaviour.enabled && started.Add(behaviour)) Call(behaviour, "Start");
             foreach (MonoBehaviour behaviour in behaviours)
                 if (behaviour && behaviour.enabled) Call(behaviour, "FixedUpdate");
-            Time.fixedTime += Time.fixedDeltaTime;
         }
 
         /// <summary>Removes every live object.</summary>

@@ -159,10 +159,10 @@ namespace UnityEngine
 
     public class Texture : Object { }
 
+    // Animations are not simulated.
     public class Animator : Behaviour
     {
-        private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public void SetBool(string parameterName, bool value) => bools[parameterName] = value;
+        public void SetBool(string parameterName, bool value) { }
     }
 
     public struct Color
@@ -194,7 +194,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float fixedDeltaTime => 0.02f;
-        public static float fixedTime { get; internal set; }
     }
 
     public static class Random

@@ -1,6 +1,6 @@
 // Stand-in for the game's entity states (EntityStates, RoR2): the state machines that run a body's
-// skills, the state base classes, skills, and the game's own states that survivors borrow, kept
-// plain. Animations and sounds are not simulated.
+// skills, the state base classes, skills, and the plain base of the game states that survivors
+// borrow (GameStates.cs). Animations are not simulated.
 using System;
 using System.Linq;
 using EntityStates;
@@ -55,7 +55,7 @@ namespace EntityStates
             return model ? model.GetComponent<Animator>() : null;
         }
 
-        protected Ray GetAimRay() => inputBank ? inputBank.GetAimRay() : new Ray(transform.position, transform.forward);
+        protected Ray GetAimRay() => inputBank.GetAimRay();
         protected TeamIndex GetTeam() => TeamComponent.GetObjectTeam(gameObject);
 
         protected void PlayAnimation(string layerName, string animationStateName) { }

@@ -19,7 +19,7 @@ Game.LoadContent();
 if (args.Length == 0)
 {
     foreach (SurvivorDef survivor in SurvivorCatalog.allSurvivorDefs)
-        Console.WriteLine($"{survivor.bodyPrefab.name}: " + string.Join(", ", Slots(survivor.bodyPrefab).Select(slot =>
+        Console.WriteLine($"{survivor.bodyPrefab.name}: " + string.Join(", ", Game.Slots(survivor.bodyPrefab).Select(slot =>
             string.Join(" / ", slot.skillFamily.variants.Select(v => $"{v.skillDef.skillName} -> {StateName(v.skillDef.activationState.stateType)}")))));
     Console.WriteLine("Masters:");
     foreach (GameObject master in MasterCatalog.allMasters)
@@ -58,7 +58,7 @@ if (stateRun)
 string[] slotNames = { "primary", "secondary", "utility", "special" };
 for (int slot = 0; slot < 4; slot++)
 {
-    GenericSkill skill = Slots(player.GetBody().gameObject)[slot];
+    GenericSkill skill = Game.Slots(player.GetBody().gameObject)[slot];
     // A slot with several variants plays each in turn, picked as the loadout does.
     foreach (var variant in skill.skillFamily.variants)
     {
@@ -82,12 +82,6 @@ void Report(string pressed, CharacterBody ranOn)
             (leader ? $", follows {leader.name}" : ""));
     }
     Console.WriteLine($"   upward speed of {player.GetBody().name}: {player.GetBody().GetComponent<CharacterMotor>().velocity.y:0.##}");
-}
-
-static GenericSkill[] Slots(GameObject body)
-{
-    SkillLocator locator = body.GetComponent<SkillLocator>();
-    return new[] { locator.primary, locator.secondary, locator.utility, locator.special };
 }
 
 // The game's own states by name, the plug-in's with their namespace.

@@ -39,12 +39,15 @@ namespace GameStandIn
             return enemy;
         }
 
-        /// <summary>Presses skill slot 0 to 3 (primary, secondary, utility, special).</summary>
-        public static bool Press(CharacterBody body, int slot)
+        /// <summary>A body's skill slots 0 to 3: primary, secondary, utility, special.</summary>
+        public static GenericSkill[] Slots(GameObject body)
         {
             SkillLocator skills = body.GetComponent<SkillLocator>();
-            return new[] { skills.primary, skills.secondary, skills.utility, skills.special }[slot].ExecuteIfReady();
+            return new[] { skills.primary, skills.secondary, skills.utility, skills.special };
         }
+
+        /// <summary>Presses skill slot 0 to 3.</summary>
+        public static bool Press(CharacterBody body, int slot) => Slots(body.gameObject)[slot].ExecuteIfReady();
 
         /// <summary>Presses a slot and steps until the Weapon machine of the master's body is back in main (at most 5 s).</summary>
         public static CharacterBody PlaySkill(CharacterMaster master, int slot) => RunWeapon(master, body => Press(body, slot));

@@ -57,13 +57,13 @@ namespace RoR2
         public DamageColorIndex damageColorIndex;
         public TeamIndex teamIndex;
 
-        /// <summary>Each live body of another team within radius of position takes baseDamage.</summary>
+        /// <summary>Each live body of another team within radius of position takes baseDamage, twice that on a crit.</summary>
         public Result Fire()
         {
             CharacterBody[] hits = Targets.Enemies(teamIndex).Where(b => Vector3.Distance(b.corePosition, position) <= radius).ToArray();
-            Debug.Log($"Blast by {Targets.Name(attacker)} at {position} radius {radius} damage {baseDamage:0.##} ({damageType}): {hits.Length} hit");
+            Debug.Log($"Blast by {Targets.Name(attacker)} at {position} radius {radius} damage {baseDamage:0.##}{(crit ? " crit" : "")} ({damageType}): {hits.Length} hit");
             foreach (CharacterBody hit in hits)
-                hit.healthComponent.TakeDamage(new DamageInfo { damage = baseDamage, attacker = attacker, damageType = damageType });
+                hit.healthComponent.TakeDamage(new DamageInfo { damage = crit ? 2f * baseDamage : baseDamage, attacker = attacker, damageType = damageType });
             return new Result { hitCount = hits.Length };
         }
     }
@@ -124,11 +124,11 @@ namespace RoR2
             return Quaternion.AngleAxis(angle, axis.sqrMagnitude > 0f ? axis : Vector3.right) * direction;
         }
 
-        /// <summary>Deals the bullet's damage to the body that was hit.</summary>
+        /// <summary>Deals the bullet's damage to the body that was hit, twice that on a crit.</summary>
         public bool DefaultHitCallback(ref BulletHit hitInfo)
         {
             HealthComponent health = hitInfo.hitHurtBox ? hitInfo.hitHurtBox.healthComponent : null;
-            if (health) health.TakeDamage(new DamageInfo { damage = damage, attacker = owner, damageType = damageType });
+            if (health) health.TakeDamage(new DamageInfo { damage = isCrit ? 2f * damage : damage, attacker = owner, damageType = damageType });
             return false;
         }
     }
@@ -176,11 +176,20 @@ namespace RoR2
         public bool ignoreTeamMemberLimit;
         public TeamIndex? teamIndexOverride;
 
-        /// <summary>Spawns the master and its body at position, on the summoner's team.</summary>
+        /// <summary>The most masters a team holds; a summon that keeps to the limit fails past it.</summary>
+        public static int teamMemberLimit = 20;
+
+        /// <summary>Spawns the master and its body at position, on the summoner's team; null when the team is full.</summary>
         public CharacterMaster Perform()
         {
+            TeamIndex team = teamIndexOverride ?? TeamComponent.GetObjectTeam(summonerBodyObject);
+            if (!ignoreTeamMemberLimit && GameStandIn.Scene.Find<CharacterMaster>().Count(m => m.teamIndex == team) >= teamMemberLimit)
+            {
+                Debug.Log($"{Targets.Name(summonerBodyObject)} can't summon {masterPrefab.name}: team {team} is full");
+                return null;
+            }
             CharacterMaster master = Object.Instantiate(masterPrefab).GetComponent<CharacterMaster>();
-            master.teamIndex = teamIndexOverride ?? TeamComponent.GetObjectTeam(summonerBodyObject);
+            master.teamIndex = team;
             Debug.Log($"{Targets.Name(summonerBodyObject)} summons {masterPrefab.name}");
             master.SpawnBody(position, rotation);
             return master;

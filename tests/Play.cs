@@ -23,12 +23,17 @@ namespace ThePack.Tests
 
         public static void Load() => _ = loaded.Value;
 
-        /// <summary>The survivor at the origin facing +z in an empty scene, after its first step.</summary>
-        public static CharacterMaster Spawn(string bodyName)
+        /// <summary>
+        /// The survivor at the origin facing +z in an empty scene, after its first step, with the
+        /// crit chance given (none by default, so each hit deals its plain damage).
+        /// </summary>
+        public static CharacterMaster Spawn(string bodyName, float crit = 0f)
         {
             Load();
             Game.Clear();
             CharacterMaster master = Game.SpawnSurvivor(bodyName, Vector3.zero, Quaternion.identity);
+            master.GetBody().baseCrit = crit;
+            master.GetBody().RecalculateStats();
             Game.Step();
             return master;
         }

@@ -67,6 +67,51 @@ namespace ThePack.Tests
             Assert.Equal((2f, 5f), (allies[2].baseAttackSpeed, allies[2].baseDamage));
         }
 
+        [Theory]
+        [InlineData("AncientState.Primary", 0)]
+        [InlineData("AncientState.Primary", 1)]
+        [InlineData("AncientState.Secondary", 0)]
+        [InlineData("AncientState.Secondary", 1)]
+        [InlineData("AncientState.Utility", 0)]
+        [InlineData("AncientState.special", 0)]
+        [InlineData("AncientState.special", 1)]
+        [InlineData("NecroStuff.Primary", 0)]
+        [InlineData("NecroStuff.Primary", 1)]
+        [InlineData("NecroStuff.R", 0)]
+        [InlineData("Summonerskills.EntityStates.MainSouls2", 0)]
+        [InlineData("Summonerskills.EntityStates.MainSouls3", 0)]
+        [InlineData("Summonerskills.EntityStates.MainSouls4", 0)]
+        [InlineData("ThePack.Bandit2", 0)]
+        [InlineData("ThePack.Loader", 0)]
+        [InlineData("ThePack.Captain", 0)]
+        [InlineData("ThePack.Huntress", 0)]
+        [InlineData("ThePack.Artificer", 0)]
+        [InlineData("ThePack.Mercenary", 0)]
+        [InlineData("ThePack.MulT", 0)]
+        [InlineData("ThePack.Rex", 0)]
+        [InlineData("ThePack.Engineer", 0)]
+        [InlineData("ThePack.Acrid", 0)]
+        [InlineData("ThePack.Commando", 0)]
+        public void ASummonPastTheTeamLimitIsSkippedAndTheStateStillEnds(string state, int room)
+        {
+            CharacterMaster caster = Play.Spawn("The The");
+            CharacterMaster[] before = Scene.Find<CharacterMaster>();
+            int limit = MasterSummon.teamMemberLimit;
+            MasterSummon.teamMemberLimit = before.Length + room;
+            try
+            {
+                Game.EnterState(caster, typeof(PackLoader).Assembly.GetType(state));
+            }
+            finally
+            {
+                MasterSummon.teamMemberLimit = limit;
+            }
+
+            Assert.Equal(room, Scene.Find<CharacterMaster>().Except(before).Count());
+            EntityStateMachine weapon = Play.Weapon(caster.GetBody());
+            Assert.IsType(weapon.mainStateType.stateType, weapon.state);
+        }
+
         [Fact]
         public void TheAncientSummonsElitesThatFollowIt()
         {

@@ -20,8 +20,8 @@ namespace AncientState
             this.duration = this.baseDuration / this.attackSpeedStat;
             Ray aimRay = base.GetAimRay();
             base.StartAimMode(aimRay, 2f, false);
-            // Perform is used without a null check, so every following line assumes the summon
-            // succeeded.
+            // Perform gives no master when the summon fails (a full team, or a peer that is not
+            // the server); the state then summons nothing more.
             CharacterMaster characterMaster = new MasterSummon
             {
                 masterPrefab = RoR2.MasterCatalog.FindMasterPrefab("LemurianBruiserMaster"),
@@ -31,6 +31,7 @@ namespace AncientState
                 ignoreTeamMemberLimit = false,
                 teamIndexOverride = TeamIndex.Player
             }.Perform();
+            if (!characterMaster) return;
             // Stats are recalculated before the base values are overwritten, so the new bases
             // apply only on a later recalculation.
             characterMaster.GetBody().RecalculateStats();
@@ -58,6 +59,7 @@ namespace AncientState
                 ignoreTeamMemberLimit = false,
                 teamIndexOverride = TeamIndex.Player
             }.Perform();
+            if (!characterMaster2) return;
             characterMaster2.GetBody().RecalculateStats();
             characterMaster2.GetBody().baseDamage = 20f;
             characterMaster2.GetBody().baseAcceleration = 100f;
@@ -114,6 +116,7 @@ namespace AncientState
                 ignoreTeamMemberLimit = false,
                 teamIndexOverride = TeamIndex.Player
             }.Perform();
+            if (!characterMaster) return;
             characterMaster.GetBody().RecalculateStats();
             characterMaster.GetBody().baseDamage = 20f;
             characterMaster.GetBody().baseAcceleration = 100f;
@@ -136,6 +139,7 @@ namespace AncientState
                 ignoreTeamMemberLimit = false,
                 teamIndexOverride = TeamIndex.Player
             }.Perform();
+            if (!characterMaster2) return;
             characterMaster2.GetBody().RecalculateStats();
             characterMaster2.GetBody().baseDamage = 20f;
             characterMaster2.GetBody().baseAcceleration = 100f;
@@ -192,6 +196,7 @@ namespace AncientState
                 ignoreTeamMemberLimit = false,
                 teamIndexOverride = TeamIndex.Player
             }.Perform();
+            if (!characterMaster) return;
             characterMaster.GetBody().RecalculateStats();
             characterMaster.GetBody().baseDamage = 200f;
             characterMaster.GetBody().baseAcceleration = 100f;
@@ -248,6 +253,7 @@ namespace AncientState
                 ignoreTeamMemberLimit = false,
                 teamIndexOverride = TeamIndex.Player
             }.Perform();
+            if (!characterMaster) return;
             // Only the model transform is scaled, so the visible size changes while the stats set
             // below do not scale with it.
             characterMaster.GetBody().GetComponent<ModelLocator>().modelBaseTransform.gameObject.transform.localScale = Vector3.one * 20f;
@@ -272,6 +278,7 @@ namespace AncientState
                 ignoreTeamMemberLimit = false,
                 teamIndexOverride = TeamIndex.Player
             }.Perform();
+            if (!characterMaster2) return;
             characterMaster2.GetBody().GetComponent<ModelLocator>().modelBaseTransform.gameObject.transform.localScale = Vector3.one * 20f;
             characterMaster2.GetBody().RecalculateStats();
             characterMaster2.GetBody().baseDamage = 200f;

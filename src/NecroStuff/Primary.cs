@@ -30,6 +30,7 @@ namespace NecroStuff
                 summonerBodyObject = base.characterBody.gameObject,
                 ignoreTeamMemberLimit = false
             }.Perform();
+            if (!damagedoner) return;
             damagedoner.GetBody().RecalculateStats();
             damagedoner.GetBody().baseDamage = 5;
             damagedoner.GetBody().baseAcceleration = 100;
@@ -53,6 +54,7 @@ namespace NecroStuff
                 summonerBodyObject = base.characterBody.gameObject,
                 ignoreTeamMemberLimit = false
             }.Perform();
+            if (!damagedoner1) return;
             damagedoner1.GetBody().RecalculateStats();
             damagedoner1.GetBody().baseDamage = 5;
             damagedoner1.GetBody().baseAcceleration = 100;

@@ -36,6 +36,7 @@ namespace NecroStuff
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false
                 }.Perform();
+                if (!damagedoner) return;
                 // Only the model is scaled, to 1.2 times its size. Body stats are set separately
                 // below.
                 damagedoner.GetBody().GetComponent<ModelLocator>().modelBaseTransform.gameObject.transform.localScale = Vector3.one * 1.2f;

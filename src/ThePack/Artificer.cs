@@ -33,6 +33,7 @@ namespace ThePack
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false
                 }.Perform();
+                if (!characterMaster) return;
                 characterMaster.GetBody().RecalculateStats();
                 // Items are copied as they stand at the moment of casting.
                 characterMaster.inventory.CopyItemsFrom(base.characterBody.inventory);

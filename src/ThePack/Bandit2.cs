@@ -34,6 +34,7 @@ namespace ThePack
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false
                 }.Perform();
+                if (!characterMaster) return;
                 characterMaster.GetBody().RecalculateStats();
                 // The name carries a "<#b800ff>" rich-text colour tag.
                 characterMaster.GetBody().baseNameToken = "<#b800ff>Puppet Bandit";

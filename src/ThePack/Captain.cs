@@ -33,6 +33,7 @@ namespace ThePack
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false
                 }.Perform();
+                if (!characterMaster) return;
                 characterMaster.GetBody().RecalculateStats();
                 // The "<#b800ff>" prefix colours the shown name.
                 characterMaster.GetBody().baseNameToken = "<#b800ff>Puppet Captain";

@@ -34,6 +34,7 @@ namespace ThePack
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false
                 }.Perform();
+                if (!characterMaster) return;
                 characterMaster.GetBody().RecalculateStats();
                 // The "<#b800ff>" prefix is a rich-text colour tag for the shown name.
                 characterMaster.GetBody().baseNameToken = "<#b800ff>Puppet Enigneer";

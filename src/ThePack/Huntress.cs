@@ -40,6 +40,7 @@ namespace ThePack
                         summonerBodyObject = base.characterBody.gameObject,
                         ignoreTeamMemberLimit = false
                     }.Perform();
+                    if (!characterMaster) return;
                     // Stats are recalculated before the items below are added.
                     characterMaster.GetBody().RecalculateStats();
                     characterMaster.GetBody().baseNameToken = "Puppet Huntress";

@@ -36,6 +36,7 @@ namespace ThePack
                         summonerBodyObject = base.characterBody.gameObject,
                         ignoreTeamMemberLimit = false
                     }.Perform();
+                    if (!characterMaster) return;
                     // Stats are recalculated before the name and items are set.
                     characterMaster.GetBody().RecalculateStats();
                     // Sets the copy's display name.

@@ -29,6 +29,7 @@ namespace Summonerskills.EntityStates
                 summonerBodyObject = base.characterBody.gameObject,
                 ignoreTeamMemberLimit = false
             }.Perform();
+            if (!spawnResult1) return;
 
             spawnResult1.GetBody().RecalculateStats();
             spawnResult1.inventory.CopyItemsFrom(base.characterBody.inventory);

@@ -23,29 +23,27 @@ namespace ThePack
             duration = baseDuration;
             Ray aimray = base.GetAimRay();
             base.StartAimMode(aimray);
-            // The summon is only made when this instance is both the server and the authority.
+            // The summon is only created on the server, which also runs the state of a client's
+            // body.
             if (UnityEngine.Networking.NetworkServer.active)
             {
-                if (base.isAuthority)
+                // Spawns 5 up and 5 along world +Z, whichever way the summoner faces: a
+                // summoner at (0,0,0) gives (0,5,5).
+                CharacterMaster characterMaster = new MasterSummon
                 {
-                    // Spawns 5 up and 5 along world +Z, whichever way the summoner faces: a
-                    // summoner at (0,0,0) gives (0,5,5).
-                    CharacterMaster characterMaster = new MasterSummon
-                    {
-                        masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("CommandoMonsterMaster"), "CommandoPuppet"),
-                        position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
-                        summonerBodyObject = base.characterBody.gameObject,
-                        ignoreTeamMemberLimit = false
-                    }.Perform();
-                    if (!characterMaster) return;
-                    characterMaster.GetBody().RecalculateStats();
-                    // The name carries a "<#b800ff>" rich-text colour tag.
-                    characterMaster.GetBody().baseNameToken = "<#b800ff>Puppet Commando";
-                    // Items are copied as they stand when the skill is used.
-                    characterMaster.inventory.CopyItemsFrom(base.characterBody.inventory);
-                    // 25 HealthDecay stacks limit how long the copy lives.
-                    characterMaster.inventory.GiveItem(RoR2Content.Items.HealthDecay.itemIndex, 25);
-                }
+                    masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("CommandoMonsterMaster"), "CommandoPuppet"),
+                    position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
+                    summonerBodyObject = base.characterBody.gameObject,
+                    ignoreTeamMemberLimit = false
+                }.Perform();
+                if (!characterMaster) return;
+                characterMaster.GetBody().RecalculateStats();
+                // The name carries a "<#b800ff>" rich-text colour tag.
+                characterMaster.GetBody().baseNameToken = "<#b800ff>Puppet Commando";
+                // Items are copied as they stand when the skill is used.
+                characterMaster.inventory.CopyItemsFrom(base.characterBody.inventory);
+                // 25 HealthDecay stacks limit how long the copy lives.
+                characterMaster.inventory.GiveItem(RoR2Content.Items.HealthDecay.itemIndex, 25);
             }
         }
 

@@ -23,7 +23,7 @@ namespace ThePack
             duration = baseDuration;
             Ray aimray = base.GetAimRay();
             base.StartAimMode(aimray);
-            // Runs only on the server, without the authority check some other summons use.
+            // Runs only on the server.
             if (UnityEngine.Networking.NetworkServer.active)
             {
                 // Spawn is 5 up and 5 along world +Z: a summoner at (2,0,2) gives (2,5,7).

@@ -25,31 +25,28 @@ namespace ThePack
             duration = baseDuration;
             Ray aimray = base.GetAimRay();
             base.StartAimMode(aimray);
-            // The summon is only created when this instance is both the server and the authority
-            // for the summoner.
+            // The summon is only created on the server, which also runs the state of a client's
+            // body.
             if (UnityEngine.Networking.NetworkServer.active)
             {
-                if (base.isAuthority)
+                // Spawns 5 units up and 5 units along world +Z from the summoner, whichever
+                // way the summoner faces: a summoner at (0,0,0) gives (0,5,5).
+                CharacterMaster characterMaster = new MasterSummon
                 {
-                    // Spawns 5 units up and 5 units along world +Z from the summoner, whichever
-                    // way the summoner faces: a summoner at (0,0,0) gives (0,5,5).
-                    CharacterMaster characterMaster = new MasterSummon
-                    {
-                        masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("HuntressMonsterMaster"), "HuntressPuppet"),
-                        position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
-                        summonerBodyObject = base.characterBody.gameObject,
-                        ignoreTeamMemberLimit = false
-                    }.Perform();
-                    if (!characterMaster) return;
-                    // Stats are recalculated before the items below are added.
-                    characterMaster.GetBody().RecalculateStats();
-                    characterMaster.GetBody().baseNameToken = "Puppet Huntress";
-                    // The copy gets the summoner's items as they are at the moment of casting.
-                    characterMaster.inventory.CopyItemsFrom(base.characterBody.inventory);
-                    // 25 stacks of HealthDecay make the copy lose health steadily, so it expires
-                    // on its own.
-                    characterMaster.inventory.GiveItem(RoR2Content.Items.HealthDecay.itemIndex, 25);
-                }
+                    masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("HuntressMonsterMaster"), "HuntressPuppet"),
+                    position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
+                    summonerBodyObject = base.characterBody.gameObject,
+                    ignoreTeamMemberLimit = false
+                }.Perform();
+                if (!characterMaster) return;
+                // Stats are recalculated before the items below are added.
+                characterMaster.GetBody().RecalculateStats();
+                characterMaster.GetBody().baseNameToken = "Puppet Huntress";
+                // The copy gets the summoner's items as they are at the moment of casting.
+                characterMaster.inventory.CopyItemsFrom(base.characterBody.inventory);
+                // 25 stacks of HealthDecay make the copy lose health steadily, so it expires
+                // on its own.
+                characterMaster.inventory.GiveItem(RoR2Content.Items.HealthDecay.itemIndex, 25);
             }
         }
 

@@ -16,6 +16,7 @@ namespace ThePack.Tests
             Assert.Equal(12 * geminiA.damage, Play.Lost(enemy));
             Assert.Same(geminiA, Game.PlaySkill(gemini, 1));
             Assert.Equal(("The GeminiB", false), (gemini.GetBody().name, (bool)geminiA));
+            Play.SetCrit(gemini.GetBody(), 0f);
             Game.PlaySkill(gemini, 2);
             Assert.Equal(12 * geminiA.damage + 15f, Play.Lost(enemy));
         }
@@ -31,6 +32,7 @@ namespace ThePack.Tests
             Assert.Same(geminiB, Game.PlaySkill(gemini, 1));
             CharacterBody geminiA = gemini.GetBody();
             Assert.Equal(("The GeminiA", false), (geminiA.name, (bool)geminiB));
+            Play.SetCrit(geminiA, 0f);
             Game.PlaySkill(gemini, 2);
             Assert.Equal(1.5f * geminiB.damage + geminiA.damage, Play.Lost(enemy));
         }

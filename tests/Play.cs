@@ -32,10 +32,15 @@ namespace ThePack.Tests
             Load();
             Game.Clear();
             CharacterMaster master = Game.SpawnSurvivor(bodyName, Vector3.zero, Quaternion.identity);
-            master.GetBody().baseCrit = crit;
-            master.GetBody().RecalculateStats();
+            SetCrit(master.GetBody(), crit);
             Game.Step();
             return master;
+        }
+
+        public static void SetCrit(CharacterBody body, float crit)
+        {
+            body.baseCrit = crit;
+            body.RecalculateStats();
         }
 
         /// <summary>An enemy straight ahead, with health enough to take every hit of a test.</summary>

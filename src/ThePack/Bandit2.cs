@@ -15,6 +15,8 @@ namespace ThePack
     {
         public float baseDuration = 0.5f;
         private float duration;
+        // The puppet's master prefab, cloned on the first cast and summoned from on every later one.
+        private static GameObject puppetPrefab;
         private TemporaryVisualEffect stalk;
         public override void OnEnter()
         {
@@ -29,7 +31,7 @@ namespace ThePack
                 // gives (0,2.5,5).
                 CharacterMaster characterMaster = new MasterSummon
                 {
-                    masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("Bandit2MonsterMaster"), "PuppetBandit"),
+                    masterPrefab = puppetPrefab ? puppetPrefab : (puppetPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("Bandit2MonsterMaster"), "PuppetBandit")),
                     position = base.characterBody.transform.position + Vector3.forward * 5f + Vector3.up * 2.5f,
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false

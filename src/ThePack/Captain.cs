@@ -15,6 +15,8 @@ namespace ThePack
     {
         public float baseDuration = 0.5f;
         private float duration;
+        // The puppet's master prefab, cloned on the first cast and summoned from on every later one.
+        private static GameObject puppetPrefab;
 
         public override void OnEnter()
         {
@@ -28,7 +30,7 @@ namespace ThePack
                 // Spawns 5 up and 5 along world +Z: a summoner at (0,0,0) gives (0,5,5).
                 CharacterMaster characterMaster = new MasterSummon
                 {
-                    masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("CaptainMonsterMaster"), "PuppetCaption"),
+                    masterPrefab = puppetPrefab ? puppetPrefab : (puppetPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("CaptainMonsterMaster"), "PuppetCaption")),
                     position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false

@@ -16,6 +16,8 @@ namespace ThePack
     {
         public float baseDuration = 0.5f;
         private float duration;
+        // The puppet's master prefab, cloned on the first cast and summoned from on every later one.
+        private static GameObject puppetPrefab;
 
         public override void OnEnter()
         {
@@ -29,7 +31,7 @@ namespace ThePack
                 // Spawn is 5 up and 5 along world +Z: a summoner at (2,0,2) gives (2,5,7).
                 CharacterMaster characterMaster = new MasterSummon
                 {
-                    masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("EngiMonsterMaster"), "PuppetEngie"),
+                    masterPrefab = puppetPrefab ? puppetPrefab : (puppetPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("EngiMonsterMaster"), "PuppetEngie")),
                     position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false

@@ -18,6 +18,8 @@ namespace ThePack
         /// </summary>
         public float baseDuration = 0.5f;
         private float duration;
+        // The puppet's master prefab, cloned on the first cast and summoned from on every later one.
+        private static GameObject puppetPrefab;
 
         public override void OnEnter()
         {
@@ -33,7 +35,7 @@ namespace ThePack
                 // way the summoner faces: a summoner at (0,0,0) gives (0,5,5).
                 CharacterMaster characterMaster = new MasterSummon
                 {
-                    masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("HuntressMonsterMaster"), "HuntressPuppet"),
+                    masterPrefab = puppetPrefab ? puppetPrefab : (puppetPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("HuntressMonsterMaster"), "HuntressPuppet")),
                     position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false

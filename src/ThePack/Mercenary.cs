@@ -16,6 +16,8 @@ namespace ThePack
     {
         public float baseDuration = 0.5f;
         private float duration;
+        // The puppet's master prefab, cloned on the first cast and summoned from on every later one.
+        private static GameObject puppetPrefab;
 
         public override void OnEnter()
         {
@@ -30,7 +32,7 @@ namespace ThePack
                 // Spawns 5 up and 5 along world +Z: a summoner at (0,0,0) gives (0,5,5).
                 CharacterMaster characterMaster = new MasterSummon
                 {
-                    masterPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("MercMonsterMaster"), "MercPuppet"),
+                    masterPrefab = puppetPrefab ? puppetPrefab : (puppetPrefab = PrefabAPI.InstantiateClone(MasterCatalog.FindMasterPrefab("MercMonsterMaster"), "MercPuppet")),
                     position = base.characterBody.transform.position + Vector3.up * 5f + Vector3.forward * 5f,
                     summonerBodyObject = base.characterBody.gameObject,
                     ignoreTeamMemberLimit = false

@@ -78,9 +78,10 @@ namespace ThePack.Tests
         {
             CharacterMaster hybrid = Play.Spawn("The Hybrid");
             CharacterBody body = hybrid.GetBody(), near = Play.Enemy(8f), beyond = Play.Enemy(55f);
+            EntityStateMachine weapon = Play.Weapon(body);
 
             Game.PlaySkill(hybrid, 0);
-            Assert.Equal(body.damage, Play.Lost(near));
+            Assert.Equal((body.damage, weapon.mainStateType.stateType), (Play.Lost(near), weapon.state.GetType()));
             Game.PlaySkill(hybrid, 1);
             Assert.Equal(5 * body.damage, Play.Lost(near));
             float beyondLost = Play.Lost(beyond);

@@ -5,8 +5,7 @@ using UnityEngine;
 namespace HybridPower
 {
     /// <summary>
-    /// Fixed one-second shot that does not scale with attack speed and has no FixedUpdate exit of
-    /// its own.
+    /// Fixed one-second shot that does not scale with attack speed.
     /// </summary>
     public class laser : BaseState
     {
@@ -97,6 +96,10 @@ namespace HybridPower
         public override void FixedUpdate()
         {
             base.FixedUpdate();
+            if (base.fixedAge >= duration && base.isAuthority)
+            {
+                outer.SetNextStateToMain();
+            }
         }
     }
 }

@@ -195,5 +195,28 @@ namespace ThePack.Tests
             Assert.Equal((upwardSpeed, bodyAfter), (body.GetComponent<CharacterMotor>().velocity.y, player.GetBody().name));
             Assert.Equal(allies, Scene.Find<CharacterMaster>().Length - 1);
         }
+
+        [Theory]
+        [InlineData("HybridPower.laser")]
+        [InlineData("HybridPower.BigIron")]
+        [InlineData("ThePack.kaboom")]
+        [InlineData("ThePack.minigunner")]
+        [InlineData("ThePack.ShockBomb")]
+        [InlineData("ThePack.NUKE")]
+        [InlineData("ThePack.NecroPrimay")]
+        public void AShotThatCritsDoublesTheBlastsItSetsOff(string state)
+        {
+            float Lost(float crit)
+            {
+                CharacterMaster player = Play.Spawn("The The", crit);
+                CharacterBody enemy = Play.Enemy(8f);
+                Game.EnterState(player, typeof(PackLoader).Assembly.GetType(state));
+                return Play.Lost(enemy);
+            }
+
+            float plain = Lost(0f);
+            Assert.True(plain > 0f);
+            Assert.Equal(2 * plain, Lost(100f));
+        }
     }
 }

@@ -67,6 +67,7 @@ namespace HybridPower
                     // Scales with the caster: with damageStat 12 the 15-unit blast deals 48 base
                     // damage.
                     BlastAttack.baseDamage = (4 * this.damageStat);
+                    BlastAttack.crit = bulletAttack.isCrit;
                     BlastAttack.damageType = DamageType.NonLethal;
                     BlastAttack.attacker = this.gameObject;
                     BlastAttack.teamIndex = TeamComponent.GetObjectTeam(this.gameObject);

@@ -62,6 +62,7 @@ namespace HybridPower
                     // Damage equals damageStat: with damageStat 12 the 3-unit blast deals 12 base
                     // damage.
                     blastAttack.baseDamage = 1 * this.damageStat;
+                    blastAttack.crit = bulletAttack.isCrit;
                     blastAttack.attacker = this.gameObject;
                     blastAttack.procCoefficient = 1f;
                     blastAttack.teamIndex = TeamComponent.GetObjectTeam(this.gameObject);

@@ -53,6 +53,7 @@ namespace ThePack
                     blastAttack.position = info.point;
                     blastAttack.radius = 15f;
                     blastAttack.baseDamage = 4f * base.damageStat;
+                    blastAttack.crit = bulletAttack.isCrit;
                     blastAttack.damageType = DamageType.IgniteOnHit;
                     blastAttack.attacker = base.gameObject;
                     // The blast team is fixed to Player, so a copy driven by ManiacGanger damages

@@ -54,6 +54,7 @@ namespace ThePack
 					blastAttack.radius = 15f;
 					// Four times the damage stat; a damageStat of 10 gives 40.
 					blastAttack.baseDamage = 4f * this.damageStat;
+					blastAttack.crit = bulletAttack.isCrit;
 					// Raw enum value cast from an int; keep it as written when editing.
 					blastAttack.damageType = (DamageType)524288;
 					blastAttack.attacker = base.gameObject;

@@ -65,6 +65,7 @@ namespace ThePack
                     attack.baseForce = 2f;
                     attack.radius = 15f;
                     attack.baseDamage = 6f * this.damageStat;
+                    attack.crit = bulletAttack.isCrit;
                     attack.damageType = DamageType.IgniteOnHit;
                     attack.attacker = base.gameObject;
                     attack.procCoefficient = 1f;

@@ -58,6 +58,7 @@ namespace ThePack
 					// Blast damage scales with the body's damage stat; a damageStat of 10 gives
 					// 30.
 					blastAttack.baseDamage = 3f * this.damageStat;
+					blastAttack.crit = bulletAttack.isCrit;
 					// Raw enum value cast from an int; keep it as written when editing.
 					blastAttack.damageType = (DamageType)128;
 					blastAttack.attacker = base.gameObject;

@@ -25,7 +25,7 @@ namespace MainSword
             base.OnEnter();
             // At attack speed 1.5 the lock is 0.3 / 1.5 = 0.2 s.
             duration = baseDuration / attackSpeedStat;
-            Util.PlayAttackSpeedSound(FireGrenades.attackSoundString, base.gameObject, this.critStat);
+            Util.PlayAttackSpeedSound(FireGrenades.attackSoundString, base.gameObject, this.attackSpeedStat);
             base.characterBody.AddTimedBuff(RoR2Content.Buffs.LoaderPylonPowered, 0.1f);
 
             // Only the authority copy runs the blast, so damage is dealt once.

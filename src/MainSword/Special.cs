@@ -26,7 +26,7 @@ namespace MainSword
             // At attack speed 1.5 the lock is 0.3 / 1.5 = 0.2 s.
             duration = baseDuration / attackSpeedStat;
 
-            Util.PlayAttackSpeedSound(Slash.slash1Sound, base.gameObject, damageStat);
+            Util.PlayAttackSpeedSound(Slash.slash1Sound, base.gameObject, attackSpeedStat);
             base.characterBody.AddTimedBuff(RoR2Content.Buffs.AffixRed, 0.1f);
 
             if (base.isAuthority)

@@ -21,8 +21,8 @@ namespace ThePack
             duration = baseDuration / attackSpeedStat;
             Ray aimRay = base.GetAimRay();
             base.StartAimMode(aimRay, 2f, false);
-            // The sound is borrowed from the Engi grenade state and its pitch follows critStat.
-            RoR2.Util.PlayAttackSpeedSound(EntityStates.Engi.EngiWeapon.FireGrenades.attackSoundString, base.gameObject, critStat);
+            // The sound is borrowed from the Engi grenade state and its pitch follows attack speed.
+            RoR2.Util.PlayAttackSpeedSound(EntityStates.Engi.EngiWeapon.FireGrenades.attackSoundString, base.gameObject, attackSpeedStat);
 
             // A 0.1 second buff, given before the authority check, so every copy of the state
             // applies it.

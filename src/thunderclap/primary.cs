@@ -21,7 +21,7 @@ namespace thunderclap
             Ray aimRay = base.GetAimRay();
             StartAimMode(aimRay);
 
-            Util.PlayAttackSpeedSound(FireGrenades.attackSoundString, base.gameObject, this.critStat);
+            Util.PlayAttackSpeedSound(FireGrenades.attackSoundString, base.gameObject, this.attackSpeedStat);
 
             base.characterBody.AddTimedBuff(RoR2Content.Buffs.LoaderPylonPowered, 0.1f);
 

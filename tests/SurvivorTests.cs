@@ -27,6 +27,7 @@ namespace ThePack.Tests
         [InlineData("The Corrupted", 1, typeof(EntityStates.Merc.Evis))]
         [InlineData("The Corrupted", 2, typeof(EntityStates.Huntress.BlinkState))]
         [InlineData("The Maniac", 2, typeof(EntityStates.Huntress.MiniBlinkState))]
+        [InlineData("The Pacifist", 0, typeof(EntityStates.Bandit2.Weapon.FireShotgun2))]
         [InlineData("The Necro", 2, typeof(EntityStates.Commando.CastSmokescreenNoDelay))]
         public void ASkillBoundToAGameStateEntersTheWeaponMachineAndReturnsToMain(string survivor, int slot, Type state)
         {
@@ -160,20 +161,18 @@ namespace ThePack.Tests
         }
 
         [Fact]
-        public void ThePacifistOverloadsHugsWithinOneHundredFiftyAndDischarges()
+        public void ThePacifistHugsWithinOneHundredFiftyDischargesAndOverloads()
         {
             CharacterMaster pacifist = Play.Spawn("The Pacifist");
             CharacterBody body = pacifist.GetBody(), near = Play.Enemy(8f), far = Play.Enemy(160f);
 
-            Game.PlaySkill(pacifist, 0);
-            Assert.True(body.HasBuff(Buffs.AffixRed) && body.HasBuff(Buffs.AffixBlue));
             Game.PlaySkill(pacifist, 1);
             Assert.Equal((2 * body.damage, 0f), (Play.Lost(near), Play.Lost(far)));
             Game.PlaySkill(pacifist, 2);
             Assert.True(body.HasBuff(Buffs.LoaderPylonPowered) && body.HasBuff(Buffs.ArmorBoost));
             Play.Wait(8f);
             Game.PlaySkill(pacifist, 3);
-            Assert.True(body.HasBuff(Buffs.AffixRed) && !body.HasBuff(Buffs.ArmorBoost));
+            Assert.True(body.HasBuff(Buffs.AffixRed) && body.HasBuff(Buffs.AffixBlue) && !body.HasBuff(Buffs.ArmorBoost));
         }
 
         [Theory]

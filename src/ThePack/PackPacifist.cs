@@ -132,9 +132,8 @@ namespace ThePack
         {
             SkillLocator component = PacifistBody.GetComponent<SkillLocator>();
             RoR2.Skills.SkillDef primarySkillDef = ScriptableObject.CreateInstance<RoR2.Skills.SkillDef>();
-            // The primary enters the Overload state, which is also the special's state; it is not
-            // defined in this file.
-            primarySkillDef.activationState = new SerializableEntityStateType(typeof(Overload));
+            // The primary fires the game's shotgun state, as the Wild's does.
+            primarySkillDef.activationState = new SerializableEntityStateType(typeof(FireShotgun2));
             primarySkillDef.activationStateMachineName = "Weapon";
             primarySkillDef.baseMaxStock = 1;
             primarySkillDef.baseRechargeInterval = 0.5f;

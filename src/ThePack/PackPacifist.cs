@@ -40,7 +40,6 @@ namespace ThePack
             // the stock CrocoBody prefab as it was.
             PacifistBody = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("Prefabs/CharacterBodies/CrocoBody"), "Pacifist_survivor");
             PacifistBody.GetComponent<SetStateOnHurt>().canBeHitStunned = false;
-            PacifistBody.GetComponent<Bandit2FirePrimaryBase>();
             PacifistBody.GetComponent<TarTetherController>();
             PacifistBody.tag = "Player";
             // Keeps only the skin at index 1 of the CrocoBody skin list; this throws if that list

@@ -66,9 +66,6 @@ namespace ThePack
             // SetupTracker adds a second HuntressTracker, so the body ends up carrying two of
             // them.
             TheBody.AddComponent<HuntressTracker>();
-            // These lookups discard their results and change nothing on the body.
-            TheBody.GetComponent<IdleTracking>();
-            TheBody.GetComponent<SlashBlade>();
             TheBody.GetComponent<RoR2.SetStateOnHurt>().canBeHitStunned = false;
             TheBody.tag = "Player";
             // Keeps a single skin, taken from index 1 of the source fighter's skin list, so that

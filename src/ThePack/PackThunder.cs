@@ -43,8 +43,6 @@ namespace ThePack
             ThunderBody.GetComponent<SetStateOnHurt>().canBeHitStunned = false;
             ThunderBody.GetComponent<SetStateOnHurt>().canBeFrozen = false;
 
-            ThunderBody.GetComponent<EntityStates.Merc.Evis>();
-
             ThunderBody.tag = "Player";
 
             // Replaces the whole skin list with one entry taken from index 1 of the source body's

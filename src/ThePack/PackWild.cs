@@ -41,7 +41,6 @@ namespace ThePack
 			PrefabAPI.RegisterNetworkPrefab(WildBody);
 			// With hit-stun off, incoming damage never forces this body into the stunned state.
 			WildBody.GetComponent<SetStateOnHurt>().canBeHitStunned = false;
-            WildBody.GetComponent<Bandit2FirePrimaryBase>();
 
 			WildBody.tag = "Player";
 

@@ -42,6 +42,14 @@ namespace ThePack.Tests
         }
 
         [Fact]
+        public void TheTheTracksTargetsWithOneTrackerSetToFifteen()
+        {
+            HuntressTracker[] trackers = Play.Spawn("The The").GetBody().GetComponents<HuntressTracker>();
+
+            Assert.Equal((15f, 15f, 15f), (trackers.Single().maxTrackingDistance, trackers.Single().maxTrackingAngle, trackers.Single().trackerUpdateFrequency));
+        }
+
+        [Fact]
         public void TheWildOverclocksForAMomentAndOverloadsForEightSeconds()
         {
             CharacterMaster wild = Play.Spawn("The Wild");

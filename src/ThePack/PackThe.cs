@@ -63,8 +63,7 @@ namespace ThePack
             TheBody = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("Prefabs/CharacterBodies/Bandit2Body"), "The_survivor");
 
             PrefabAPI.RegisterNetworkPrefab(TheBody);
-            // SetupTracker adds a second HuntressTracker, so the body ends up carrying two of
-            // them.
+            // SetupTracker sets this tracker's range, angle and rate.
             TheBody.AddComponent<HuntressTracker>();
             TheBody.GetComponent<RoR2.SetStateOnHurt>().canBeHitStunned = false;
             TheBody.tag = "Player";
@@ -133,7 +132,7 @@ namespace ThePack
         }
         public static void SetupTracker()
         {
-            var TheTracker = TheBody.AddComponent<HuntressTracker>();
+            var TheTracker = TheBody.GetComponent<HuntressTracker>();
             // Range and angle are both 15, and the target is re-evaluated 15 times per second.
             TheTracker.maxTrackingDistance = 15f;
             TheTracker.maxTrackingAngle = 15f;

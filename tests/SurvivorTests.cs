@@ -199,6 +199,7 @@ namespace ThePack.Tests
             Game.EnterState(player, typeof(PackLoader).Assembly.GetType(state));
 
             Assert.Equal(damageTimes * body.damage, Play.Lost(enemy));
+            Assert.Same(damageTimes > 0 ? body.gameObject : null, enemy.healthComponent.lastHitAttacker);
             Assert.Equal((upwardSpeed, bodyAfter), (body.GetComponent<CharacterMotor>().velocity.y, player.GetBody().name));
             Assert.Equal(allies, Scene.Find<CharacterMaster>().Length - 1);
         }

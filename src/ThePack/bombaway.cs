@@ -32,13 +32,13 @@ namespace ThePack
 				blastAttack.baseDamage = 3f * this.damageStat;
 				blastAttack.radius = 10f;
 				blastAttack.teamIndex = TeamIndex.Player;
+				blastAttack.attacker = base.gameObject;
 				EffectManager.SpawnEffect(Resources.Load<GameObject>("prefabs/effects/laserturbinebombexplosion"), new EffectData
 				{
 					origin = this.characterBody.corePosition,
 					rotation = Quaternion.LookRotation(this.characterBody.transform.right, Vector3.down),
 					scale = 15f
 				}, true);
-				// No attacker is set on this blast, unlike the other two states.
 				blastAttack.Fire();
 			}
 		}

@@ -25,9 +25,9 @@ namespace ThePack
             Ray aimRay = GetAimRay();
             StartAimMode(aimRay, 2f, false);
             duration = baseDuration;
+            PlayAnimation("FullBody, Override", "WhirlwindGround", "Whirlwind.playbackRate", baseDuration);
 
-            // This entry blast fires on every instance, because only the effect is limited to the
-            // authority.
+            // The entry blast and its effect come from the authority alone, like the other blasts.
             BlastAttack blastAttack = new BlastAttack();
             blastAttack.radius = 20f;
             blastAttack.procCoefficient = 1f;
@@ -51,7 +51,7 @@ namespace ThePack
                 },
                 true
             );
-            blastAttack.Fire();
+            if (isAuthority) blastAttack.Fire();
 
            
             
@@ -86,7 +86,6 @@ namespace ThePack
             // Each tick resets the duration to 0.2, so the state ends once fixedAge reaches 0.2
             // and never waits for the 0.8 base value.
             duration = thirdspin ;
-            PlayAnimation("FullBody, Override", "WhirlwindGround", "Whirlwind.playbackRate", baseDuration);
             BlastAttack blastAttack = new BlastAttack();
             blastAttack.radius = 20f;
             blastAttack.procCoefficient = 1f;

@@ -17,12 +17,11 @@ namespace ThePack
 
         public override void OnEnter()
         {
-            // The buffs are only added when running as the server with authority over this body.
-            // In any other case OnEnter adds nothing.
-            if (NetworkServer.active
-            && base.isAuthority)
-            {
 			base.OnEnter ();
+            // The buffs are only added on the server, which also runs the state of a client's
+            // body.
+            if (NetworkServer.active)
+            {
 			// Both elite affix buffs last 8 s each. They grant the fire and ice powers and expire
 			// on their own, independent of this state.
 			this.characterBody.AddTimedBuff (RoR2.RoR2Content.Buffs.AffixRed, 8f);

@@ -39,9 +39,8 @@ namespace ThePack
                 blastAttack.teamIndex = TeamComponent.GetObjectTeam(blastAttack.attacker);
                 blastAttack.Fire();
             }
-            // This effect sits outside the authority check, so it runs on every instance, not only
-            // the one that deals damage.
-            EffectManager.SpawnEffect(Resources.Load<GameObject>("prefabs/effects/impacteffects/ExplosionSolarFlare"), new EffectData
+            // Only the authority spawns the effect; it is sent to the other peers.
+            if (base.isAuthority) EffectManager.SpawnEffect(Resources.Load<GameObject>("prefabs/effects/impacteffects/ExplosionSolarFlare"), new EffectData
             {
                 origin = base.characterBody.corePosition + (aimRay.direction * 10f),
                 rotation = Quaternion.identity,

@@ -37,7 +37,7 @@ namespace ThePack
             blastAttack.falloffModel = BlastAttack.FalloffModel.None;
             blastAttack.damageType = DamageType.IgniteOnHit;
             blastAttack.teamIndex = TeamComponent.GetObjectTeam(blastAttack.attacker);
-            blastAttack.damageColorIndex = DamageColorIndex.Count;
+            blastAttack.damageColorIndex = DamageColorIndex.Default;
             EffectManager.SpawnEffect(Resources.Load<GameObject>("prefabs/effects/MagmaWormImpactExplosion"), new EffectData
             {
                 origin = base.characterBody.corePosition + (Vector3.up * 2f) + (aimRay.direction * 10),

@@ -177,7 +177,7 @@ namespace RoR2
         public TeamIndex? teamIndexOverride;
 
         /// <summary>The most masters a team holds; a summon that keeps to the limit fails past it.</summary>
-        public static int teamMemberLimit = 20;
+        public static int teamMemberLimit = 50;
 
         /// <summary>Spawns the master and its body at position, on the summoner's team; null when the team is full.</summary>
         public CharacterMaster Perform()

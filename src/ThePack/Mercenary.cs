@@ -16,7 +16,7 @@ namespace ThePack
     {
         public float baseDuration = 0.5f;
         private float duration;
-        // The puppet's master prefab, cloned on the first cast and summoned from on every later one.
+        // The puppet's master prefab: cloned and registered on the first cast, summoned on every cast.
         private static GameObject puppetPrefab;
 
         public override void OnEnter()

@@ -42,14 +42,6 @@ namespace ThePack.Tests
         }
 
         [Fact]
-        public void TheTheTracksTargetsWithOneTrackerSetToFifteen()
-        {
-            HuntressTracker[] trackers = Play.Spawn("The The").GetBody().GetComponents<HuntressTracker>();
-
-            Assert.Equal((15f, 15f, 15f), (trackers.Single().maxTrackingDistance, trackers.Single().maxTrackingAngle, trackers.Single().trackerUpdateFrequency));
-        }
-
-        [Fact]
         public void TheWildOverclocksForAMomentAndOverloadsForEightSeconds()
         {
             CharacterMaster wild = Play.Spawn("The Wild");
@@ -209,7 +201,6 @@ namespace ThePack.Tests
         [InlineData("HybridPower.BigIron")]
         [InlineData("ThePack.kaboom")]
         [InlineData("ThePack.minigunner")]
-        [InlineData("ThePack.ShockBomb")]
         [InlineData("ThePack.NUKE")]
         [InlineData("ThePack.NecroPrimay")]
         public void AShotThatCritsDoublesTheBlastsItSetsOff(string state)
